@@ -43,7 +43,7 @@ namespace GATTTerm
 
         private void OnLoad(object sender, EventArgs e)
         {
-            this.deviceList = AppConfig.DeviceList;
+            this.deviceList = GATTTerm.AppConfig.DeviceList;
 
             // 接続先リストビュー初期化
             this.listDevice.Columns.Add(Properties.Resources.IDS_DEVICENAME);

@@ -149,6 +149,7 @@ namespace GATTTerm
         private void OnFormClosed(object sender, FormClosedEventArgs e)
         {
             gattClient.Terminate();
+            gattServer.Terminate();
         }
 
         private void OnFormClosing(object sender, FormClosingEventArgs e)
@@ -464,8 +465,8 @@ namespace GATTTerm
             if (ActiveChara == null) {
                 return;
             }
-            editCharUUID.Text = ActiveChara.Name;
-            editCharName.Text = ActiveChara.Uuid.ToString();
+            editCharName.Text = ActiveChara.Name;
+            editCharUUID.Text = ActiveChara.Uuid.ToString();
             textTotalBytes.Text = ActiveChara.TotalBytes.ToString();
             if (IsClient)
             {
