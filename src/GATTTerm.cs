@@ -794,6 +794,7 @@ namespace GATTTerm
 
         private void ClearCharacteristicList()
         {
+            ActiveChara = null;
             listCharacteristics.Items.Clear();
             editCharaData.Text = "";
             editCharUUID.Text = "";

@@ -55,24 +55,41 @@ namespace GATTTerm.Tests
         }
 
         /// <summary>
-        /// Each open dialog gets the first answer queued for it, which is used up before it runs,
-        /// so a dialog that the answer opens is answered too.
+        /// The newest open form, the one a user can work in, gets the first answer queued for
+        /// it. The answer is used up and posted rather than run inside the timer's tick: Mono
+        /// ticks no timer again before the tick returns, and a dialog that the answer opens
+        /// needs answering too.
         /// </summary>
         static void Answer()
         {
-            foreach (Form f in new List<Form>(EnumForms()))
+            Form f = null;
+            foreach (Form open in Application.OpenForms)
             {
-                int i = answers.FindIndex(a => a.Key(f));
-                if (i >= 0)
+                if (open.Visible)
                 {
-                    Action<Form> act = answers[i].Value;
-                    answers.RemoveAt(i);
-                    act(f);
+                    f = open;
                 }
-                else if (f is ExpirationDialog)
+            }
+            if (f == null)
+            {
+                return;
+            }
+            int i = answers.FindIndex(a => a.Key(f));
+            if (i >= 0)
+            {
+                Action<Form> act = answers[i].Value;
+                answers.RemoveAt(i);
+                pump.BeginInvoke(new Action(() => act(f)));
+            }
+            else if (f is ExpirationDialog)
+            {
+                pump.BeginInvoke(new Action(() =>
                 {
-                    Click(f, "laterButton");
-                }
+                    if (f.Visible)
+                    {
+                        Click(f, "laterButton");
+                    }
+                }));
             }
         }
 
@@ -97,20 +114,17 @@ namespace GATTTerm.Tests
             });
         }
 
-        static IEnumerable<Form> EnumForms()
-        {
-            foreach (Form f in Application.OpenForms)
-            {
-                if (f.Visible)
-                {
-                    yield return f;
-                }
-            }
-        }
-
         public static void Run(Action act)
         {
-            pump.Invoke(act);
+            // Answers already run on the UI thread, where Mono's Invoke would wait for itself.
+            if (pump.InvokeRequired)
+            {
+                pump.Invoke(act);
+            }
+            else
+            {
+                act();
+            }
         }
 
         public static T Run<T>(Func<T> func)
@@ -151,7 +165,7 @@ namespace GATTTerm.Tests
 
         public static object Call(object o, string name, params object[] args)
         {
-            return o.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).Invoke(o, args);
+            return o.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.DeclaredOnly | BindingFlags.NonPublic | BindingFlags.Public).Invoke(o, args);
         }
 
         /// <summary>Presses a button of a shown form (call on the UI thread).</summary>
