@@ -112,6 +112,7 @@ namespace GATTTerm.Tests
         {
             UI.NewUser();
             GATTTerm.BLEDefine.Init();
+            GATTTerm.AppConfig.DeviceList.Clear();
             Guid level = new Guid("00002a19-0000-1000-8000-00805f9b34fb");
             Assert.Equal("Battery Level", GATTTerm.GetCharacteristic(level).Name);
             BLEDevice dev = new BLEDevice { DeviceName = "D" };
@@ -119,15 +120,8 @@ namespace GATTTerm.Tests
             svc.CharaList.Add(new BLECharacteristic { Name = "My level", Uuid = level });
             dev.ServiceList.Add(svc);
             GATTTerm.AppConfig.DeviceList.Add(dev);
-            try
-            {
-                Assert.Equal("My level", GATTTerm.GetCharacteristic(level).Name);
-                Assert.Null(GATTTerm.GetCharacteristic(Guid.NewGuid()));
-            }
-            finally
-            {
-                GATTTerm.AppConfig.DeviceList.Remove(dev);
-            }
+            Assert.Equal("My level", GATTTerm.GetCharacteristic(level).Name);
+            Assert.Null(GATTTerm.GetCharacteristic(Guid.NewGuid()));
         }
     }
 }
