@@ -149,7 +149,6 @@ namespace GATTTerm
         private void OnFormClosed(object sender, FormClosedEventArgs e)
         {
             gattClient.Terminate();
-            gattServer.Terminate();
         }
 
         private void OnFormClosing(object sender, FormClosingEventArgs e)

@@ -95,6 +95,21 @@ namespace GATTTerm.Tests
             return UI.Get<List<BLECharacteristic>>(UI.Get<object>(server, "gattServer"), "CharaList");
         }
 
+        /// <summary>
+        /// Stops the server as its Stop button does, so that the next test's scan finds no
+        /// advertisement of this one, then closes both windows.
+        /// </summary>
+        static void Close(GATTTerm server, GATTTerm client)
+        {
+            UI.Call(UI.Get<object>(server, "gattServer"), "Disconnect");
+            UI.WaitFor(() => Directory.GetFiles(Path.Combine(UI.Folder, "air")).Length == 0, "the server to stop advertising");
+            if (client != null)
+            {
+                UI.Close(client);
+            }
+            UI.Close(server);
+        }
+
         [Fact]
         public void ClientReadsWritesAndGetsNotificationsFromTheServer()
         {
@@ -197,11 +212,7 @@ namespace GATTTerm.Tests
             }
             finally
             {
-                if (client != null)
-                {
-                    UI.Close(client);
-                }
-                UI.Close(server);
+                Close(server, client);
             }
         }
 
@@ -225,8 +236,7 @@ namespace GATTTerm.Tests
             }
             finally
             {
-                UI.Close(client);
-                UI.Close(server);
+                Close(server, client);
             }
         }
 
@@ -288,8 +298,7 @@ namespace GATTTerm.Tests
             }
             finally
             {
-                UI.Close(client);
-                UI.Close(server);
+                Close(server, client);
             }
         }
     }
