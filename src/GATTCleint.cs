@@ -441,12 +441,7 @@ namespace GATTTerm {
 				}
 
 				byte[] data = result.Value.ToArray();
-				chara.SetValue(0, data);
-				chara.TotalBytes += data.Length;
-				SaveLog(chara, data);
-
-				UpdateCharacteristic(chara);
-				AppLog.Message("[Read] " + chara.Name + ": " + GATTTerm.ByteToHex(data) + "\n");
+				UpdateCharacteristic(chara, data, "[Read] ");
 			}
 			catch (Exception e) {
 				AppLog.Message(e.ToString());
@@ -466,12 +461,7 @@ namespace GATTTerm {
 					return;
 				}
 
-				chara.SetValue(0, data);
-				chara.TotalBytes += data.Length;
-				SaveLog(chara, data);
-
-				UpdateCharacteristic(chara);
-				AppLog.Message("[Write] " + chara.Name + ": " + GATTTerm.ByteToHex(data) + "\n");
+				UpdateCharacteristic(chara, data, "[Write] ");
 			}
 			catch (Exception e) {
 				AppLog.Message(e.ToString());
@@ -487,19 +477,22 @@ namespace GATTTerm {
 				}
 
 				byte[] data = args.CharacteristicValue.ToArray();
-				chara.SetValue(0, data);
-				chara.TotalBytes += data.Length;
-				SaveLog(chara, data);
-
-				UpdateCharacteristic(chara);
-				AppLog.Message("[Notify] " + chara.Name + ": " + GATTTerm.ByteToHex(data) + "\n");
+				UpdateCharacteristic(chara, data, "[Notify] ");
 			}
 			catch (Exception e) {
 				AppLog.Message(e.ToString());
 			}
 		}
 
-		private void UpdateCharacteristic(BLECharacteristic chara) {
+		/// <summary>
+		/// Stores a value that was read, written or notified: counted, logged and shown.
+		/// </summary>
+		private void UpdateCharacteristic(BLECharacteristic chara, byte[] data, string tag) {
+			chara.SetValue(0, data);
+			chara.TotalBytes += data.Length;
+			SaveLog(chara, data);
+			AppLog.Message(tag + chara.Name + ": " + GATTTerm.ByteToHex(data) + "\n");
+
 			int idx = CharaList.IndexOf(chara);
 			if (idx >= 0) {
 				AppMain.UpdateCharacteristics(idx, chara);
