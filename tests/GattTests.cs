@@ -159,11 +159,10 @@ namespace GATTTerm.Tests
                 UI.Run(() => Assert.Equal("6", List(server, "listCharacteristics").Items[1].SubItems[2].Text));
 
                 // The log of the characteristic, in text and in hex.
+                UI.WaitFor(() => Box(client, "textLog").Text.Contains("]: OK\r\n"), "the client's log of the write");
                 UI.Run(() =>
                 {
-                    string log = Box(client, "textLog").Text;
-                    Assert.Contains("]: hi\r\n", log);
-                    Assert.Contains("]: OK\r\n", log);
+                    Assert.Contains("]: hi\r\n", Box(client, "textLog").Text);
                     UI.Get<RadioButton>(client, "radioCharBinary").Checked = true;
                     Assert.Contains("]: 4F 4B \r\n", Box(client, "textLog").Text);
                 });
