@@ -177,10 +177,23 @@ namespace GATTTerm
             // The culture is compared by LCID, so only Japanese UI gets the Japanese help, and
             // every other culture gets the English page.
             if ( lcja.LCID == current.LCID ) {
-                Process.Start("https://vendor.example/soft/GATTTerm/help/");
+                OpenHelpPage("https://vendor.example/soft/GATTTerm/help/");
             }
             else {
-                Process.Start("https://vendor.example/en/GATTTerm/help/");
+                OpenHelpPage("https://vendor.example/en/GATTTerm/help/");
+            }
+        }
+
+        // Mono does not hand a URL to the desktop, so there the desktop's URL opener gets it.
+        private void OpenHelpPage(String url)
+        {
+            try
+            {
+                Process.Start(url);
+            }
+            catch (Win32Exception)
+            {
+                Process.Start("xdg-open", url);
             }
         }
 

@@ -176,6 +176,31 @@ namespace GATTTerm.Tests
         }
 
         [Fact]
+        public void HelpOpensTheEnglishHelpPageAndTheWindowStaysOpen()
+        {
+            UI.NewUser();
+            GATTTerm.AppConfig.SetLanguage("en-US");
+            GATTTerm.AppConfig.SaveFile();
+            string opened = Path.Combine(UI.Folder, "browser-url");
+            string browser = Path.Combine(UI.Folder, "browser.sh");
+            File.Delete(opened);
+            File.WriteAllText(browser, "echo \"$1\" > " + opened + "\n");
+            Environment.SetEnvironmentVariable("BROWSER", "sh " + browser);
+            GATTTerm w = UI.Open();
+            try
+            {
+                Menu(w, "menuHelpFile");
+                UI.WaitFor(() => File.Exists(opened) && File.ReadAllText(opened).Length > 0, "the browser to get the help page");
+                Assert.Equal("https://vendor.example/en/GATTTerm/help/", File.ReadAllText(opened).Trim());
+                UI.Run(() => Assert.True(w.Visible && !w.IsDisposed));
+            }
+            finally
+            {
+                UI.Close(w);
+            }
+        }
+
+        [Fact]
         public void AboutShowsTheVersion()
         {
             UI.NewUser();
