@@ -39,6 +39,8 @@ namespace GATTTerm
             buf.Append(dt.Minute.ToString("D2"));
             buf.Append(dt.Second.ToString("D2"));
             buf.Append(".log");
+            // A writer from an earlier Open is closed before the new one replaces it.
+            Close();
             try
             {
                 // Opened in append mode, so two opens within the same second share one file. If

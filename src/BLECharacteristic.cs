@@ -156,9 +156,11 @@ namespace GATTTerm
         /// <param name="data"></param>
         public void SetValue(int offset, byte[] data)
         {
-            // offset is ignored: the whole value is replaced by data, so a later write at offset 2
-            // still overwrites from the start.
-            this.Value.Clear();
+            // Bytes before offset are kept and the rest is replaced by data, so the chunks of a
+            // long write, each at its own offset, build up one value.
+            if (offset < this.Value.Count) {
+                this.Value.RemoveRange(offset, this.Value.Count - offset);
+            }
             for (int i = 0; i < data.Length; i++)
             {
                 this.Value.Add(data[i]);

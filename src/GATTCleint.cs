@@ -65,8 +65,9 @@ namespace GATTTerm {
 					ClientMsg msg = msgQueue.Dequeue();
 					msgMutex.ReleaseMutex();
 
-					// As in GATTServer, the async handlers return at their first await and the
-					// loop moves on.
+					// As in GATTServer, the loop waits for a connect to finish, so a disconnect
+					// queued behind it closes what it opened; the other async handlers return at
+					// their first await and the loop moves on.
 					switch (msg.Request) {
 					case ClientMsg.CMD.ADVSTART:
 						AdvertiseStart();
@@ -77,7 +78,7 @@ namespace GATTTerm {
 						}
 						break;
 					case ClientMsg.CMD.CONNECT:
-						ConnectDevice(msg.Adv);
+						ConnectDevice(msg.Adv).Wait();
 						break;
 					case ClientMsg.CMD.DISCONNECT:
 						DisconnectDevice();
@@ -302,7 +303,7 @@ namespace GATTTerm {
 		/// <summary>
 		/// CharaList ends up in service order, then characteristic order, as on the server.
 		/// </summary>
-		private async void ConnectDevice(Advertise adv) {
+		private async Task ConnectDevice(Advertise adv) {
 			try {
 				AdvertiseStop();
 				AppMain.StopAdvertise();

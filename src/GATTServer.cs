@@ -80,15 +80,15 @@ namespace GATTTerm {
 					ServerMsg msg = msgQueue.Dequeue();
 					msgMutex.ReleaseMutex();
 
-					// The handlers are async void, so each returns at its first await and the loop
-					// moves to the next request. A following request can run while an earlier one
-					// is still awaiting.
+					// The loop waits for a start to finish, so a stop queued behind it cannot run
+					// while the services are still being created. The other handlers are async
+					// void: each returns at its first await and the loop moves to the next request.
 					switch (msg.Request) {
 					case ServerMsg.CMD.INIT:
 						Init();
 						break;
 					case ServerMsg.CMD.CONNECT:
-						AdvertisStartPeripheral(msg.Device);
+						AdvertisStartPeripheral(msg.Device).Wait();
 						break;
 					case ServerMsg.CMD.DISCONNECT:
 						AdvertisStopPeripheral();
@@ -187,7 +187,7 @@ namespace GATTTerm {
 		/// and read, write and notify flags. CharaList ends up in service order, then
 		/// characteristic order.
 		/// </summary>
-		private async void AdvertisStartPeripheral(BLEDevice ble) {
+		private async Task AdvertisStartPeripheral(BLEDevice ble) {
 			try {
 				peripheralDevice = ble;
 				CharaList.Clear();
@@ -351,7 +351,7 @@ namespace GATTTerm {
 					localnamemax = 31 - (pos + 2);
 				}
 
-				packet[pos++] = (byte)(localnamemax);    // ローカルネームの長さ
+				packet[pos++] = (byte)(localnamemax + 1);    // ローカルネームの長さ
 				packet[pos++] = (byte)9;	// ローカルネームタイプ
 
 				for (int i = 0; i < localnamemax; i++) {
@@ -467,15 +467,11 @@ namespace GATTTerm {
 						BLECharacteristic chara2 = CharaList[idx];
 
 						GattWriteRequest request = await args.GetRequestAsync();
-						Stream stm = request.Value.AsStream();
-						// A write replaces the whole stored value rather than merging at an
-						// offset.
-						chara2.Value.Clear();
-						int c;
-						while ((c = stm.ReadByte()) != -1) {
-							chara2.Value.Add((byte)c);
-						}
-						chara2.TotalBytes += chara2.Value.Count;
+						byte[] data = request.Value.ToArray();
+						// Stored at the request's offset, so the chunks of a long write build up
+						// one value.
+						chara2.SetValue((int)request.Offset, data);
+						chara2.TotalBytes += data.Length;
 						SaveLog(chara2, chara2.Value.ToArray());
 
 						// Write-without-response requests must not be answered, so Respond is

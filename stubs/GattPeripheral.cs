@@ -323,6 +323,8 @@ namespace Windows.Devices.Bluetooth.GenericAttributeProfile
 
 		public IBuffer Value { get; private set; }
 		public GattWriteOption Option { get; private set; }
+		// A central's write line carries the whole value, so it always starts at 0.
+		public uint Offset { get { return 0; } }
 
 		public void Respond()
 		{

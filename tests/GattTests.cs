@@ -240,6 +240,30 @@ namespace GATTTerm.Tests
         }
 
         [Fact]
+        public void DisconnectRightAfterConnectLeavesNoConnection()
+        {
+            DefineDevice(false);
+            GATTTerm server = StartServer();
+            GATTTerm client = UI.Open();
+            try
+            {
+                Scan(client);
+                UI.Run(() =>
+                {
+                    List(client, "listDevice").Items[0].Selected = true;
+                    UI.Click(client, "ClientConnectButton");
+                    UI.Click(client, "ClientDisconnectButton");
+                });
+                Thread.Sleep(1500);
+                UI.WaitFor(() => Status(client) == "" && ServerCharas(server)[0].Clients == 0, "the connection to close");
+            }
+            finally
+            {
+                Close(server, client);
+            }
+        }
+
+        [Fact]
         public void SearchConditionIsSavedAndLeavesOutWhatDoesNotMatch()
         {
             DefineDevice(false);

@@ -97,10 +97,11 @@ namespace GATTTerm.Tests
         }
 
         [Fact]
-        public void ReadOfAValueHonoursOffsetAndLength()
+        public void WriteAndReadOfAValueHonourOffsetAndLength()
         {
             BLECharacteristic c = new BLECharacteristic();
-            c.SetValue(3, new byte[] { 1, 2, 3, 4, 5 });
+            c.SetValue(0, new byte[] { 1, 2, 3, 9, 9, 9 });
+            c.SetValue(3, new byte[] { 4, 5 });
             Assert.Equal(new byte[] { 1, 2, 3, 4, 5 }, c.Value.ToArray());
             Assert.Equal(new byte[] { 2, 3 }, c.GetValue(1, 2));
             Assert.Equal(new byte[] { 4, 5 }, c.GetValue(3, 512));
