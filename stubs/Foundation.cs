@@ -1,6 +1,5 @@
 // Stand-in for the Windows Runtime Bluetooth LE API and radio: events, deferrals and byte buffers.
 using System;
-using System.IO;
 using System.Threading;
 using Windows.Storage.Streams;
 
@@ -48,11 +47,6 @@ namespace System.Runtime.InteropServices.WindowsRuntime
 		public static IBuffer AsBuffer(this byte[] source)
 		{
 			return new ByteBuffer(source);
-		}
-
-		public static Stream AsStream(this IBuffer source)
-		{
-			return new MemoryStream(((ByteBuffer)source).Bytes, false);
 		}
 
 		public static byte[] ToArray(this IBuffer source)
