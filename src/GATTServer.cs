@@ -417,26 +417,25 @@ namespace GATTTerm {
 					// Matching by UUID takes the first entry. Identical characteristic UUIDs in
 					// different services all resolve to the earliest one.
 					for (int i = 0; i < CharaList.Count; i++) {
-						Guid uuid = CharaList[i].Uuid;
-						if (uuid.Equals(sender.Uuid)) {
+						if (CharaList[i].Uuid.Equals(sender.Uuid)) {
 							idx = i;
 							break;
 						}
 					}
 					if (idx >= 0) {
-						BLECharacteristic chara2 = CharaList[idx];
+						BLECharacteristic chara = CharaList[idx];
 						var request = await args.GetRequestAsync();
 						// Offset and Length come from the client's request, which supports long
 						// reads in pieces.
-						var bytes = chara2.GetValue((int)request.Offset, (int)request.Length);
+						var bytes = chara.GetValue((int)request.Offset, (int)request.Length);
 
 						request.RespondWithValue(bytes.AsBuffer());
-						chara2.TotalBytes += bytes.Count();
-						SaveLog(chara2, chara2.Value.ToArray());
+						chara.TotalBytes += bytes.Length;
+						SaveLog(chara, chara.Value.ToArray());
 
-						AppMain.UpdateCharacteristics(idx, chara2);
+						AppMain.UpdateCharacteristics(idx, chara);
 
-						log += chara2.Name + ": " + GATTTerm.ByteToHex(bytes.ToArray());
+						log += chara.Name + ": " + GATTTerm.ByteToHex(bytes);
 					}
 				}
 
@@ -457,22 +456,21 @@ namespace GATTTerm {
 				if (peripheralDevice != null) {
 					int idx = -1;
 					for (int i = 0; i < CharaList.Count; i++) {
-						Guid uuid = CharaList[i].Uuid;
-						if (uuid.Equals(sender.Uuid)) {
+						if (CharaList[i].Uuid.Equals(sender.Uuid)) {
 							idx = i;
 							break;
 						}
 					}
 					if (idx >= 0) {
-						BLECharacteristic chara2 = CharaList[idx];
+						BLECharacteristic chara = CharaList[idx];
 
 						GattWriteRequest request = await args.GetRequestAsync();
 						byte[] data = request.Value.ToArray();
 						// Stored at the request's offset, so the chunks of a long write build up
 						// one value.
-						chara2.SetValue((int)request.Offset, data);
-						chara2.TotalBytes += data.Length;
-						SaveLog(chara2, chara2.Value.ToArray());
+						chara.SetValue((int)request.Offset, data);
+						chara.TotalBytes += data.Length;
+						SaveLog(chara, chara.Value.ToArray());
 
 						// Write-without-response requests must not be answered, so Respond is
 						// called only for WriteWithResponse.
@@ -480,8 +478,8 @@ namespace GATTTerm {
 							request.Respond();
 						}
 
-						AppMain.UpdateCharacteristics(idx, chara2);
-						log += chara2.Name + ": " + GATTTerm.ByteToHex(chara2.Value.ToArray());
+						AppMain.UpdateCharacteristics(idx, chara);
+						log += chara.Name + ": " + GATTTerm.ByteToHex(chara.Value.ToArray());
 					}
 				}
 				deferral.Complete();
