@@ -336,9 +336,9 @@ namespace GATTTerm {
 
 			// Each AD structure is a length byte, a type byte, then data. Flags value 0x05
 			// combines bit 0 and bit 2.
-			packet[pos++] = (byte)2;    // フラグ情報の長さ
-			packet[pos++] = (byte)1;    // フラグ情報
-			packet[pos++] = (byte)(0b00000001 | 0b00000100);    // 限定検出可能モード、BR/EDR非サポート
+			packet[pos++] = 2;    // フラグ情報の長さ
+			packet[pos++] = 1;    // フラグ情報
+			packet[pos++] = 0b00000001 | 0b00000100;    // 限定検出可能モード、BR/EDR非サポート
 
 			//----------
 
@@ -347,12 +347,12 @@ namespace GATTTerm {
 				int localnamemax = localnameset.Length;
 				// Clamps the name to the remaining room. From pos 3, a 40-byte name is cut to 31 -
 				// 5 = 26 bytes, and "ABC" leaves pos at 8.
-				if (localnamemax + pos + 2 > 31) {
-					localnamemax = 31 - (pos + 2);
+				if (localnamemax + pos + 2 > packet.Length) {
+					localnamemax = packet.Length - (pos + 2);
 				}
 
 				packet[pos++] = (byte)(localnamemax + 1);    // ローカルネームの長さ
-				packet[pos++] = (byte)9;	// ローカルネームタイプ
+				packet[pos++] = 9;	// ローカルネームタイプ
 
 				for (int i = 0; i < localnamemax; i++) {
 					packet[pos++] = localnameset[i];
@@ -364,10 +364,10 @@ namespace GATTTerm {
 			if (AppMain.IsStanderdUUID(svc.Uuid)) {
 				// A 16-bit UUID needs 4 bytes: length, type and two data bytes. Guid.ToByteArray
 				// stores Data1 little-endian, so bytes 0 and 1 are the low 16 bits in air order.
-				if (31 - pos >= 4) {
+				if (packet.Length - pos >= 4) {
 					byte[] uuidset = svc.Uuid.ToByteArray();
-					packet[pos++] = (byte)3;	// サービスUUIDの長さ
-					packet[pos++] = (byte)3;	// サービスUUIDタイプ
+					packet[pos++] = 3;	// サービスUUIDの長さ
+					packet[pos++] = 3;	// サービスUUIDタイプ
 
 					packet[pos++] = uuidset[0];
 					packet[pos++] = uuidset[1];
@@ -376,10 +376,10 @@ namespace GATTTerm {
 				// A 128-bit UUID is sent fully little-endian. ToByteArray already reverses Data1,
 				// Data2 and Data3, so this order reverses the whole textual UUID: bytes 15..8,
 				// then 6,7, 4,5, 0,1,2,3.
-				if (31 - pos >= 18) {
+				if (packet.Length - pos >= 18) {
 					byte[] uuidset = svc.Uuid.ToByteArray();
-					packet[pos++] = (byte)(16 + 1);	// サービスUUIDの長さ
-					packet[pos++] = (byte)7;	// サービスUUIDタイプ
+					packet[pos++] = 16 + 1;	// サービスUUIDの長さ
+					packet[pos++] = 7;	// サービスUUIDタイプ
 
 					packet[pos++] = uuidset[15];
 					packet[pos++] = uuidset[14];
