@@ -118,7 +118,7 @@ namespace GATTTerm
             selBLEMode.Items.Add(Properties.Resources.IDS_SERVER);
             // Setting the index fires selBLEMode_SelectedIndexChanged, which enables the client
             // group. That is why both groups can be disabled just above.
-            selBLEMode.SelectedIndex = (int)0;
+            selBLEMode.SelectedIndex = 0;
             IsClient = true;
             listDevice.Columns.Add(Properties.Resources.IDS_DEVICENAME);
             listDevice.Columns.Add("RSSI");
@@ -545,17 +545,17 @@ namespace GATTTerm
                 char c = (char)src[i];
                 if ('0' <= c && c <= '9')
                 {
-                    val = (byte)(((val << 4) | ((byte)(c - '0') & 0xF)));
+                    val = (byte)((val << 4) | ((c - '0') & 0xF));
                     cnt++;
                 }
                 else if ('A' <= c && c <= 'F')
                 {
-                    val = (byte)(((val << 4) | ((byte)((byte)(c - 'A') + 10) & 0xF)));
+                    val = (byte)((val << 4) | ((c - 'A' + 10) & 0xF));
                     cnt++;
                 }
                 else if ('a' <= c && c <= 'f')
                 {
-                    val = (byte)(((val << 4) | ((byte)((byte)(c - 'a') + 10) & 0xF)));
+                    val = (byte)((val << 4) | ((c - 'a' + 10) & 0xF));
                     cnt++;
                 }
                 else if (c == ' ' && cnt == 0)
@@ -842,17 +842,17 @@ namespace GATTTerm
                 char c = (char)bytes[i];
                 if ('0' <= c && c <= '9')
                 {
-                    val = (byte)((val << 4) | ((byte)(c - '0') & 0xF));
+                    val = (byte)((val << 4) | ((c - '0') & 0xF));
                     cnt++;
                 }
                 else if ('A' <= c && c <= 'F')
                 {
-                    val = (byte)((val << 4) | ((byte)((byte)(c - 'A') + 10) & 0xF));
+                    val = (byte)((val << 4) | ((c - 'A' + 10) & 0xF));
                     cnt++;
                 }
                 else if ('a' <= c && c <= 'f')
                 {
-                    val = (byte)((val << 4) | ((byte)((byte)(c - 'a') + 10) & 0xF));
+                    val = (byte)((val << 4) | ((c - 'a' + 10) & 0xF));
                     cnt++;
                 }
                 else
