@@ -7,7 +7,7 @@ using Xunit;
 namespace GATTTerm.Tests
 {
     /// <summary>
-    /// The rules that the jobs rest on: parsing of typed hex, the settings file, the trial period,
+    /// The rules behind the windows: parsing of typed hex, the settings file, the trial period,
     /// the log folder, the characteristic log and partial reads.
     /// </summary>
     public class RuleTests
